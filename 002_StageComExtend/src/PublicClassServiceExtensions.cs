@@ -1,0 +1,47 @@
+using Newtonsoft.Json;
+
+using ServiceStack;
+using ServiceStack.Redis;
+using ServiceStack.Caching;
+
+using Stage.Model;
+
+using Stage.Com;
+
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Xml.XPath;
+using System.Web;
+using System.Data.Entity.Infrastructure;
+using System.Runtime.Remoting.Messaging;
+namespace Stage.Com.Extend
+{
+    public static class PublicClassServiceExtensions
+    {
+        public static void X()
+        {
+
+        }
+        //单例
+        public static TService Singleton<TService>(this PublicClass publicClass) where TService : class, new()
+        {
+            // The key is the short type name only, so two service types with the same name in
+            // different namespaces share one slot and the cast below yields null for the other.
+            string key = typeof(TService).Name;
+            TService t = CallContext.GetData(key) as TService;
+            if (t == null)
+            {
+                t = new TService();
+            }
+            // Storing on every call keeps the instance for later calls in the same call context.
+            CallContext.SetData(key, t);
+            return t;
+        }
+        //实体采用简单工厂方法)
+        public static TService FactoryNew<TService, TImplementation>(this PublicClass publicClass) where TService : class where TImplementation : class, TService, new()
+        {
+            // The constraint guarantees the cast succeeds.
+            return new TImplementation() as TService;
+        }
+    }    
+}
