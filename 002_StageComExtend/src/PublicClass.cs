@@ -32,9 +32,9 @@ namespace Stage.Com.Extend
 
             #region 属性
             /// <summary>
-            /// 配置文件地址，默认c:/Conf/WeldaRex.xml
+            /// 配置文件地址，默认为程序目录下的Conf/WeldaRex.xml
             /// </summary>
-            public string ConfPath = "C:\\Conf\\WeldaRex.xml";
+            public string ConfPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Conf", "WeldaRex.xml");
 
             /// <summary>
             /// 配置文件父节点名称,默认WeldaRex

@@ -1,12 +1,8 @@
 using Newtonsoft.Json;
 
-using ServiceStack;
-using ServiceStack.Redis;
-using ServiceStack.Caching;
 
 using Stage.Model;
 
-using Stage.Com;
 
 using System.Net.Http;
 using System.Net.Http.Headers;

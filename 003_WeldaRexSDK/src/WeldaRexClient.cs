@@ -1,5 +1,6 @@
 using Newtonsoft.Json;
 using WeldaRex.SDK.Extend;
+using Stage.Model;
 using System;
 using System.Collections.Generic;
 using System.IO;
