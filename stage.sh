@@ -1,7 +1,9 @@
 #!/usr/bin/env bash
 # The project's one command: ./stage.sh test | start | stop
 #   test   installs what is missing, builds, starts redis-server, runs the tests, stops what it started
-#   start  installs what is missing, builds and starts redis-server (the site comes with the next issues)
+#   start  installs what is missing, builds, makes 004_StageApi/App_Data/stage.db from Stage.sql when it is
+#          absent, starts redis-server, the stand-ins of stubs/ and the site at http://localhost:1001
+#          (nginx in front of fastcgi-mono-server4)
 #   stop   stops what start started
 # Logs and pids go into .run/.
 set -euo pipefail
@@ -34,6 +36,56 @@ start_redis() {
   fi
 }
 
+SITE="$ROOT/004_StageApi"
+
+make_db() {
+  [ -f "$SITE/App_Data/stage.db" ] || sqlite3 "$SITE/App_Data/stage.db" < "$SITE/App_Data/Stage.sql"
+}
+
+background() { # name command...: runs the command in the background, pid and log in .run/
+  local name=$1; shift
+  nohup "$@" >"$RUN/$name.log" 2>&1 &
+  echo $! >"$RUN/$name.pid"
+}
+
+wait_port() {
+  for _ in $(seq 300); do (exec 3<>"/dev/tcp/127.0.0.1/$1") 2>/dev/null && return 0; sleep 0.2; done
+  echo "nothing answers on port $1; see $RUN"; return 1
+}
+
+start_site() {
+  background blogsite python3 "$ROOT/stubs/blogsite.py" 1002
+  mkdir -p "$RUN/tmp" "$RUN/nginx"
+  TMPDIR="$RUN/tmp" background fastcgi fastcgi-mono-server4 "/applications=/:$SITE/" /socket=tcp:127.0.0.1:9001
+  cat >"$RUN/nginx.conf" <<CONF
+daemon off;
+pid $RUN/nginx/nginx.pid;
+error_log $RUN/nginx/error.log;
+events {}
+http {
+  access_log $RUN/nginx/access.log;
+  client_body_temp_path $RUN/nginx/body; fastcgi_temp_path $RUN/nginx/fastcgi; proxy_temp_path $RUN/nginx/proxy;
+  uwsgi_temp_path $RUN/nginx/uwsgi; scgi_temp_path $RUN/nginx/scgi;
+  server {
+    listen 127.0.0.1:1001;
+    root $SITE;
+    location / {
+      include /etc/nginx/fastcgi_params;
+      fastcgi_param PATH_INFO "";
+      fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name;
+      fastcgi_pass 127.0.0.1:9001;
+    }
+  }
+}
+CONF
+  background nginx nginx -c "$RUN/nginx.conf"
+  wait_port 1002; wait_port 9001; wait_port 1001
+}
+
+start() {
+  install; build; make_db; start_redis; start_site
+}
+
 stop() {
   for f in "$RUN"/*.pid; do
     [ -f "$f" ] || continue
@@ -54,11 +106,11 @@ run_tests() {
 
 case "${1:-test}" in
   test)
-    install; build; start_redis
+    stop; start
     status=0; run_tests || status=$?
     stop
     exit $status ;;
-  start) install; build; start_redis; echo "redis-server is running; logs in $RUN" ;;
+  start) stop; start; echo "the site is at http://localhost:1001; logs in $RUN; ./stage.sh stop stops it" ;;
   stop) stop ;;
   *) echo "usage: $0 test|start|stop"; exit 2 ;;
 esac

@@ -1,7 +1,7 @@
 using System;
 using System.Web;
 using System.Web.Mvc;
-using Stage.Com.Extend.StageModel;
+using static Stage.Com.Extend.StageModel;
 
 namespace Stage.Api.Controllers
 {

@@ -1,7 +1,6 @@
-using Stage.Api.Migrations;
-using Stage.Com;
 using Stage.Com.Extend;
-using Stage.Com.Extend.StageModel;
+using MoImgCode = Stage.Com.Extend.MoImgCode;
+using static Stage.Com.Extend.StageModel;
 using Stage.Model;
 using System;
 using System.Collections.Generic;
@@ -11,7 +10,6 @@ using System.Text;
 using System.Threading.Tasks;
 using System.Web;
 using System.Web.Mvc;
-using WeldaRex.SDK;
 using Newtonsoft.Json;
 using System.Web.UI;
 using PagerExtend;

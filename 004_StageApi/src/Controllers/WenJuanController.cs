@@ -1,7 +1,7 @@
 using System.Linq;
 using System.Web.Mvc;
 using Stage.Api.Models;
-using Stage.Com.Extend.StageModel;
+using static Stage.Com.Extend.StageModel;
 using System;
 
 namespace Stage.Api.Controllers

@@ -17,7 +17,7 @@ namespace Stage.Api.Controllers
         /// 获取文字验证码
         /// </summary>
         [HttpPost]
-        [UserValidate(MoEnumHelper.ApiKeyId.ApiKeyWenZiLoginValidate)]
+        [UserValidate(MoEnumHelper.ApiKeyId.文字验证码)]
         [Route("WenZiValidateCode")]
         public MoValidateCodeResponse GetWenZiValidateCode(MoValidateCodeRequest request)
         {
@@ -54,7 +54,7 @@ namespace Stage.Api.Controllers
         /// 获取图片验证
         /// </summary>
         [HttpPost]
-        [UserValidate(MoEnumHelper.ApiKeyId.ApiKeyTuPianLoginValidate)]
+        [UserValidate(MoEnumHelper.ApiKeyId.图片验证码)]
         [Route("TuPianValidateCode")]
         public MoValidateCodeResponse GetTuPianValidateCode(MoValidateCodeRequest request)
         {
@@ -105,7 +105,7 @@ namespace Stage.Api.Controllers
         /// 获取天气信息
         /// </summary>
         [HttpPost]
-        [UserValidate(MoEnumHelper.ApiKeyId.ApiKeyCommonGetWeather)]
+        [UserValidate(MoEnumHelper.ApiKeyId.天气情况)]
         [Route("GetWeather")]
         public MoWeatherResponse GetWeather(MoWeatherRequest request)
         {
@@ -131,7 +131,7 @@ namespace Stage.Api.Controllers
         /// 获取IP位置信息
         /// </summary>
         [HttpPost]
-        [UserValidate(MoEnumHelper.ApiKeyId.ApiKeyCommonGetPosition)]
+        [UserValidate(MoEnumHelper.ApiKeyId.IP定位)]
         [Route("GetCityByIP")]
         public MoPositionResponse GetCityByIP(MoPositionRequest request)
         {
@@ -155,7 +155,7 @@ namespace Stage.Api.Controllers
         /// 生成二维码接口
         /// </summary>
         [HttpPost]
-        [UserValidate(MoEnumHelper.ApiKeyId.ApiKeyCommonCreate2WeiMa)]
+        [UserValidate(MoEnumHelper.ApiKeyId.生成二维码)]
         [Route("Create2WeiMa")]
         public Mo2WeiMaResponse Create2WeiMa(Mo2WeiMaRequest request)
         {

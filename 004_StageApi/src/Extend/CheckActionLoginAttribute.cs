@@ -1,4 +1,4 @@
-using Stage.Com.Extend.StageModel;
+using static Stage.Com.Extend.StageModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;

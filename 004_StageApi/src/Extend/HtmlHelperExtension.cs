@@ -7,7 +7,7 @@ namespace Stage.Api.Extend
     using System.Web;
     using System.Web.Mvc;
     using Stage.Com.Extend;
-    using Stage.Com.Extend.StageModel;
+    using static Stage.Com.Extend.StageModel;
     /// <summary>
     /// HtmlHelper扩张类
     /// </summary>

@@ -4,7 +4,7 @@ namespace Stage.Api.Extend
     using System.Collections.Generic;
     using System.Web;
     using System.Web.Http.Dependencies;
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     /// <summary>
     /// Unity

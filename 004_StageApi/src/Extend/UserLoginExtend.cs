@@ -4,7 +4,7 @@ namespace Stage.Api.Extend
     using System;
     using System.Web;
     using System.Web.Mvc;
-    using Stage.Com.Extend.StageModel;
+    using static Stage.Com.Extend.StageModel;
     using Stage.Com.Extend;
     public class UserLoginExtend
     {
@@ -28,7 +28,7 @@ namespace Stage.Api.Extend
                 return null;
             }
             // The false flag here differs from the true in BaseCheckLogin.
-            T t = CacheRepository.Current(CacheType.Redis).GetCache<T>(c.Value, false);
+            T t = CacheRepository.Current(CacheType.RedisCache).GetCache<T>(c.Value, false);
             return t;
         }
 
@@ -58,7 +58,7 @@ namespace Stage.Api.Extend
                 }
                 // A cookie whose cache entry is gone means the session ended, so the cookie is
                 // expired on the client below.
-                t = CacheRepository.Current(CacheType.Redis).GetCache<T>(c.Value, true);
+                t = CacheRepository.Current(CacheType.RedisCache).GetCache<T>(c.Value, true);
                 if (t == null)
                 {
                     //修改Cookies信息
@@ -71,7 +71,7 @@ namespace Stage.Api.Extend
                 // minutes, e.g. 30, on each checked request.
                 c.Expires = DateTime.Now.AddMinutes(nAddCookieExpires);
                 context.Response.SetCookie(c);
-                CacheRepository.Current(CacheType.Redis).AddExpire(c.Value, nAddCookieExpires);
+                CacheRepository.Current(CacheType.RedisCache).AddExpire(c.Value, nAddCookieExpires);
             }
             catch (Exception)
             {
@@ -104,7 +104,7 @@ namespace Stage.Api.Extend
                 c.Expires = DateTime.Now.AddDays(-1);
                 context.Response.SetCookie(c);
                 //删除缓存
-                bool v = CacheRepository.Current(CacheType.Redis).Remove(sessionId);
+                bool v = CacheRepository.Current(CacheType.RedisCache).Remove(sessionId);
             }
             catch (Exception ex)
             {

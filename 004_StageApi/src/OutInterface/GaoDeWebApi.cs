@@ -1,5 +1,5 @@
 using Newtonsoft.Json;
-using Stage.Com.Extend.PublicClass;
+using static Stage.Com.Extend.PublicClass;
 using Stage.Model;
 using System;
 using System.Linq;

@@ -1,0 +1,1 @@
+<%@ Application Codebehind="Global.asax.cs" Inherits="Stage.Api.MvcApplication" Language="C#" %>
