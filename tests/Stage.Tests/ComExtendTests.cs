@@ -146,7 +146,7 @@ namespace Stage.Tests
 
             // Without a settings file nothing is read, and nothing fails.
             Assert.Null(new DemoApi(path).ApiUrl);
-            Assert.EndsWith(Path.Combine("Conf", "WeldaRex.xml"), new DemoApi().ConfPath);
+            Assert.Equal(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Conf", "WeldaRex.xml"), new PublicClass.HttpClass().ConfPath);
         }
     }
 
