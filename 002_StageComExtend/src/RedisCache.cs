@@ -9,7 +9,8 @@ namespace Stage.Com.Extend
 {
     /// <summary>
     /// Redis缓存系统: the server is the appSettings entry RedisConnection, by default
-    /// localhost:6379. Values are stored as JSON.
+    /// localhost:6379. Values are stored as JSON. A list is kept under "List_" and its id, so that
+    /// a hash and a list may have the same id.
     /// </summary>
     public class RedisCache : BaseCache
     {
@@ -59,12 +60,17 @@ namespace Stage.Com.Extend
 
         public override bool SetQueueOnList(string listId, string value)
         {
-            return Db.ListRightPush(listId, value) > 0;
+            return Db.ListRightPush(ListKey(listId), value) > 0;
         }
 
         public override long GetListCount(string listId)
         {
-            return Db.ListLength(listId);
+            return Db.ListLength(ListKey(listId));
+        }
+
+        private static string ListKey(string listId)
+        {
+            return "List_" + listId;
         }
 
         private static T Read<T>(RedisValue value) where T : class

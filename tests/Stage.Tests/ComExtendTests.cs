@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Stage.Tests
 {
-    public class RedisCacheTests
+    public class RedisCacheTests : TestBase
     {
         private readonly BaseCache cache = CacheRepository.Current(CacheType.RedisCache);
         private readonly string key = "test_" + Guid.NewGuid().ToString("N");
@@ -54,14 +54,16 @@ namespace Stage.Tests
             cache.Remove(key);
 
             Assert.Equal(0, cache.GetListCount(key));
+            Assert.True(cache.SetHashCache(key, "a", new MoItem { Id = 1 }, 1));
             Assert.True(cache.SetQueueOnList(key, "x"));
             Assert.True(cache.SetQueueOnList(key, "y"));
             Assert.Equal(2, cache.GetListCount(key));
+            Assert.Equal(1, cache.GetHashValue<MoItem>(key, "a").Id);
             cache.Remove(key);
         }
     }
 
-    public class ValidateCodeTests
+    public class ValidateCodeTests : TestBase
     {
         private static bool IsJpeg(byte[] bytes)
         {
@@ -105,7 +107,7 @@ namespace Stage.Tests
         }
     }
 
-    public class Md5ExtendTests
+    public class Md5ExtendTests : TestBase
     {
         [Fact]
         public void HashVerifyAndSessionIds()
@@ -119,7 +121,7 @@ namespace Stage.Tests
         }
     }
 
-    public class ConfClassTests
+    public class ConfClassTests : TestBase
     {
         public class DemoApi : PublicClass.ConfClass<DemoApi>
         {
@@ -150,7 +152,7 @@ namespace Stage.Tests
         }
     }
 
-    public class LifetimeTests
+    public class LifetimeTests : TestBase
     {
         public class MoService { }
 

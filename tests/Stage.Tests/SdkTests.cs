@@ -13,7 +13,7 @@ using SdkModel = sdk::Stage.Model;
 
 namespace Stage.Tests
 {
-    public class SdkClientTests
+    public class SdkClientTests : TestBase
     {
         /// <summary>
         /// Serves one POST on a free loopback port with the given answer; gives back the body posted.
@@ -74,7 +74,7 @@ namespace Stage.Tests
         }
     }
 
-    public class SsoTests
+    public class SsoTests : TestBase
     {
         public class MoSsoUser
         {

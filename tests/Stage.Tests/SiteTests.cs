@@ -20,6 +20,23 @@ using Xunit;
 namespace Stage.Tests
 {
     /// <summary>
+    /// Every test class derives from it, so that this runs before any test: the output folder is
+    /// set up as the site's folder. Under Mono, System.Web reads the settings of the process from
+    /// Web.config of the application folder (App.config, copied as Web.config) once it is loaded.
+    /// </summary>
+    public abstract class TestBase
+    {
+        static TestBase()
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            AppDomain.CurrentDomain.SetData("DataDirectory", dir);
+            AppDomain.CurrentDomain.SetData(".appPath", dir);
+            AppDomain.CurrentDomain.SetData(".appVPath", "/");
+            DbConfiguration.SetConfiguration(new SQLiteConfiguration());
+        }
+    }
+
+    /// <summary>
     /// The tests' own database: made once a run from the site's schema file, in the output folder.
     /// </summary>
     public static class TestDb
@@ -32,13 +49,7 @@ namespace Stage.Tests
             lock (sync)
             {
                 if (made) return;
-                DbConfiguration.SetConfiguration(new SQLiteConfiguration());
                 string dir = AppDomain.CurrentDomain.BaseDirectory;
-                AppDomain.CurrentDomain.SetData("DataDirectory", dir);
-                // A made-up request context reads its settings as the site does, from Web.config
-                // of the application folder: here the output folder, with App.config as Web.config.
-                AppDomain.CurrentDomain.SetData(".appPath", dir);
-                AppDomain.CurrentDomain.SetData(".appVPath", "/");
                 File.Delete(Path.Combine(dir, "stage.db"));
                 using (var connection = new SQLiteConnection("data source=" + Path.Combine(dir, "stage.db")))
                 using (var command = new SQLiteCommand(File.ReadAllText(Path.Combine(dir, "Stage.sql")), connection))
@@ -56,7 +67,7 @@ namespace Stage.Tests
         }
     }
 
-    public class StageClassTests : IDisposable
+    public class StageClassTests : TestBase, IDisposable
     {
         public StageClassTests()
         {
@@ -129,7 +140,7 @@ namespace Stage.Tests
         }
     }
 
-    public class ZalteToQuestionTests
+    public class ZalteToQuestionTests : TestBase
     {
         [Fact]
         public void SubjectWithQuestionsAnswersAndSubmissions()
@@ -165,7 +176,7 @@ namespace Stage.Tests
         }
     }
 
-    public class UserValidateTests
+    public class UserValidateTests : TestBase
     {
         private static MoZalteToBaseRequest As(string userName, string password, string tokenKey)
         {
@@ -237,7 +248,7 @@ namespace Stage.Tests
         }
     }
 
-    public class SiteStartTests
+    public class SiteStartTests : TestBase
     {
         [Fact]
         public void FactoryPageSharesTheHeadmasterAndTheBelle()
