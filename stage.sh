@@ -55,6 +55,7 @@ wait_port() {
 
 start_site() {
   background blogsite python3 "$ROOT/stubs/blogsite.py" 1002
+  background mapservice python3 "$ROOT/stubs/mapservice.py" 1003
   mkdir -p "$RUN/tmp" "$RUN/nginx"
   TMPDIR="$RUN/tmp" background fastcgi fastcgi-mono-server4 "/applications=/:$SITE/" /socket=tcp:127.0.0.1:9001
   cat >"$RUN/nginx.conf" <<CONF
@@ -79,7 +80,7 @@ http {
 }
 CONF
   background nginx nginx -c "$RUN/nginx.conf"
-  wait_port 1002; wait_port 9001; wait_port 1001
+  wait_port 1002; wait_port 1003; wait_port 9001; wait_port 1001
 }
 
 start() {
