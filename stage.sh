@@ -14,7 +14,7 @@ mkdir -p "$RUN"
 export MONO_IOMAP=all
 
 install() {
-  local pkgs="mono-complete mono-fastcgi-server4 nginx-light libgdiplus redis-server sqlite3 fonts-dejavu-core fonts-wqy-microhei"
+  local pkgs="mono-complete libmono-microsoft-web-infrastructure1.0-cil mono-fastcgi-server4 nginx-light libgdiplus redis-server sqlite3 fonts-dejavu-core fonts-wqy-microhei"
   local missing=""
   for p in $pkgs; do dpkg -s "$p" >/dev/null 2>&1 || missing="$missing $p"; done
   if [ -n "$missing" ]; then

@@ -159,7 +159,8 @@ INSERT INTO MoRole VALUES (1, '问卷管理员', '管理问卷', 1, '2024-01-01 
 INSERT INTO MoUserAndRole VALUES (1, 1, 1);
 INSERT INTO MoMenu VALUES (1, '问卷管理', '', '问卷', 'fa-list', 1, 0, 1, '2024-01-01 00:00:00', 1, '2024-01-01 00:00:00', 1);
 INSERT INTO MoMenu VALUES (2, '科目管理', '/Subject/Index', '问卷和题库科目', 'fa-pencil-square-o', 1, 1, 1, '2024-01-01 00:00:00', 1, '2024-01-01 00:00:00', 1);
-INSERT INTO MoMenu VALUES (3, '题目管理', '/Question/Index', '科目的题目', 'fa-list-alt', 2, 1, 1, '2024-01-01 00:00:00', 1, '2024-01-01 00:00:00', 1);
+-- The Question pages need the subject they belong to: reached from the subject list, their entry is a link only (IsMenu 0).
+INSERT INTO MoMenu VALUES (3, '题目管理', '/Question/Index', '科目的题目', 'fa-list-alt', 2, 1, 1, '2024-01-01 00:00:00', 1, '2024-01-01 00:00:00', 0);
 INSERT INTO MoMenu VALUES (4, '问卷统计', '/Question/QuestionCharts', '停用的菜单', 'fa-tachometer', 3, 1, 0, '2024-01-01 00:00:00', 1, '2024-01-01 00:00:00', 1);
 INSERT INTO MoRoleAndMenu VALUES (1, 1, 1), (2, 1, 2), (3, 1, 3), (4, 1, 4);
 
