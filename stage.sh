@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # The project's one command: ./stage.sh test | start | stop
-#   test   installs what is missing, builds, starts redis-server, runs the tests, stops what it started
+#   test   installs what is missing, builds, starts as start does, runs the tests, stops what it started
 #   start  installs what is missing, builds, makes 004_StageApi/App_Data/stage.db from Stage.sql when it is
 #          absent, starts redis-server, the stand-ins of stubs/ and the site at http://localhost:1001
 #          (nginx in front of fastcgi-mono-server4)
