@@ -219,13 +219,8 @@ namespace Stage.Tests
                 var stream = tcp.GetStream();
                 stream.Write(request, 0, request.Length);
                 var answer = new StreamReader(stream).ReadToEnd();
-                return HttpUtilityDecode(Regex.Match(answer, "Location: \\S*msg=(\\S+)").Groups[1].Value);
+                return System.Web.HttpUtility.UrlDecode(Regex.Match(answer, "Location: \\S*msg=(\\S+)").Groups[1].Value);
             }
-        }
-
-        private static string HttpUtilityDecode(string value)
-        {
-            return System.Web.HttpUtility.UrlDecode(value);
         }
 
         [Fact]
