@@ -110,7 +110,8 @@ namespace WeldaRex.SDK
                     using (var content2 = new StringContent(content, System.Text.Encoding.UTF8, "application/x-www-form-urlencoded"))
                     {
                         content2.Headers.ContentType = new MediaTypeHeaderValue("application/json");
-                        var responseMessage = httpClient.PostAsync(ApiUrl + "/WenZiValidateCode", content2).Result;
+                        var responseMessage = await httpClient.PostAsync(ApiUrl + "/WenZiValidateCode", content2);
+                        responseMessage.EnsureSuccessStatusCode();
                         using (Stream stream = await responseMessage.Content.ReadAsStreamAsync())
                         using (StreamReader sr = new StreamReader(stream))
                         {
@@ -122,7 +123,7 @@ namespace WeldaRex.SDK
                 {
                     return r;
                 }
-                r = JsonConvert.DeserializeObject<MoValidateCodeResponse>(responseString);
+                r = JsonConvert.DeserializeObject<MoValidateCodeResponse>(responseString) ?? r;
             }
             catch (Exception ex)
             {
@@ -154,7 +155,8 @@ namespace WeldaRex.SDK
                     using (var content2 = new StringContent(content, System.Text.Encoding.UTF8, "application/x-www-form-urlencoded"))
                     {
                         content2.Headers.ContentType = new MediaTypeHeaderValue("application/json");
-                        var responseMessage = httpClient.PostAsync(ApiUrl + "/TuPianValidateCode", content2).Result;
+                        var responseMessage = await httpClient.PostAsync(ApiUrl + "/TuPianValidateCode", content2);
+                        responseMessage.EnsureSuccessStatusCode();
                         using (Stream stream = await responseMessage.Content.ReadAsStreamAsync())
                         using (StreamReader sr = new StreamReader(stream))
                         {
@@ -166,7 +168,7 @@ namespace WeldaRex.SDK
                 {
                     return r;
                 }
-                r = JsonConvert.DeserializeObject<MoValidateCodeResponse>(responseString);
+                r = JsonConvert.DeserializeObject<MoValidateCodeResponse>(responseString) ?? r;
             }
             catch (Exception ex)
             {
@@ -202,7 +204,8 @@ namespace WeldaRex.SDK
                     using (var content2 = new StringContent(content, System.Text.Encoding.UTF8, "application/x-www-form-urlencoded"))
                     {
                         content2.Headers.ContentType = new MediaTypeHeaderValue("application/json");
-                        var responseMessage = httpClient.PostAsync(ApiUrl + "/GetWeather", content2).Result;
+                        var responseMessage = await httpClient.PostAsync(ApiUrl + "/GetWeather", content2);
+                        responseMessage.EnsureSuccessStatusCode();
                         using (Stream stream = await responseMessage.Content.ReadAsStreamAsync())
                         using (StreamReader sr = new StreamReader(stream))
                         {
@@ -214,7 +217,7 @@ namespace WeldaRex.SDK
                 {
                     return r;
                 }
-                r = JsonConvert.DeserializeObject<MoWeatherResponse>(responseString);
+                r = JsonConvert.DeserializeObject<MoWeatherResponse>(responseString) ?? r;
             }
             catch (Exception ex)
             {
@@ -250,7 +253,8 @@ namespace WeldaRex.SDK
                     using (var content2 = new StringContent(content, System.Text.Encoding.UTF8, "application/x-www-form-urlencoded"))
                     {
                         content2.Headers.ContentType = new MediaTypeHeaderValue("application/json");
-                        var responseMessage = httpClient.PostAsync(ApiUrl + "/GetCityByIP", content2).Result;
+                        var responseMessage = await httpClient.PostAsync(ApiUrl + "/GetCityByIP", content2);
+                        responseMessage.EnsureSuccessStatusCode();
                         using (Stream stream = await responseMessage.Content.ReadAsStreamAsync())
                         using (StreamReader sr = new StreamReader(stream))
                         {
@@ -262,7 +266,7 @@ namespace WeldaRex.SDK
                 {
                     return r;
                 }
-                r = JsonConvert.DeserializeObject<MoPositionResponse>(responseString);
+                r = JsonConvert.DeserializeObject<MoPositionResponse>(responseString) ?? r;
             }
             catch (Exception ex)
             {
@@ -298,7 +302,8 @@ namespace WeldaRex.SDK
                     using (var content2 = new StringContent(content, System.Text.Encoding.UTF8, "application/x-www-form-urlencoded"))
                     {
                         content2.Headers.ContentType = new MediaTypeHeaderValue("application/json");
-                        var responseMessage = httpClient.PostAsync(ApiUrl + "/Create2WeiMa", content2).Result;
+                        var responseMessage = await httpClient.PostAsync(ApiUrl + "/Create2WeiMa", content2);
+                        responseMessage.EnsureSuccessStatusCode();
                         using (Stream stream = await responseMessage.Content.ReadAsStreamAsync())
                         using (StreamReader sr = new StreamReader(stream))
                         {
@@ -310,7 +315,7 @@ namespace WeldaRex.SDK
                 {
                     return r;
                 }
-                r = JsonConvert.DeserializeObject<Mo2WeiMaResponse>(responseString);
+                r = JsonConvert.DeserializeObject<Mo2WeiMaResponse>(responseString) ?? r;
             }
             catch (Exception ex)
             {
@@ -353,9 +358,8 @@ namespace WeldaRex.SDK
                     result = redirectUrl;
                     return result;
                 }
-                redirectUrl = HttpUtility.UrlDecode(redirectUrl);
                 redirectUrl= redirectUrl.TrimEnd('&');
-                redirectUrl = Regex.Replace(redirectUrl, @"(&)?token=[^&]+(&)?", "");
+                redirectUrl = Regex.Replace(redirectUrl, @"&token=[^&]+|token=[^&]+&?", "");
                 Uri uri = new Uri(redirectUrl);
                 string query = uri.Query;
                 redirectUrl += query.Contains('?') ? "" : "?";

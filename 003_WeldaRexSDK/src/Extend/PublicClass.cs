@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Net;
 using System.Net.Http;
 using System.Xml;
 using Newtonsoft.Json;
@@ -196,8 +197,9 @@ namespace WeldaRex.SDK.Extend
                 }
                 catch (Exception ex)
                 {
-                    // On failure the caller gets the freshly created message with its default
-                    // status, and its content is the exception text.
+                    // On failure the caller gets the freshly created message marked as a server
+                    // error, and its content is the exception text.
+                    httpResponseMessage.StatusCode = HttpStatusCode.InternalServerError;
                     httpResponseMessage.Content = new StringContent(ex.Message);
                 }
 

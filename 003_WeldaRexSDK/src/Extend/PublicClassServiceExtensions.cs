@@ -15,9 +15,9 @@ namespace WeldaRex.SDK.Extend
         public static TService Singleton<TService>(this PublicClass publicClass)
             where TService : class, new()
         {
-            // The key is only the simple type name. Same-named types from different namespaces
-            // share one slot, the as-cast then fails, and a new instance replaces the stored one.
-            var key = typeof(TService).Name;
+            // The key is the full type name, so same-named types from different namespaces keep
+            // their own slots.
+            var key = typeof(TService).FullName;
             var item = CallContext.GetData(key) as TService;
             if (item == null)
             {
