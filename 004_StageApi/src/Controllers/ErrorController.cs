@@ -44,7 +44,7 @@ namespace Stage.Api.Controllers
                 return null;
             }
 
-            if (resolved.Scheme != Uri.UriSchemeHttp && resolved.Scheme != Uri.UriSchemeHttps)
+            if ((resolved.Scheme != Uri.UriSchemeHttp && resolved.Scheme != Uri.UriSchemeHttps) || resolved.Authority != Request.Url.Authority)
             {
                 return null;
             }

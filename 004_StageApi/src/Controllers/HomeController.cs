@@ -20,6 +20,11 @@ namespace Stage.Api.Controllers
     {
         private RedisCache cache = new RedisCache();
         private readonly string ShoppingHashId = "Shopping";
+        /// <summary>
+        /// Held while a grab checks and records its visitor, so that two posts from one address
+        /// cannot both pass the check.
+        /// </summary>
+        private static readonly object GrabLock = new object();
 
         /// <summary>
         /// 首页
@@ -154,32 +159,35 @@ namespace Stage.Api.Controllers
                     return new RedirectResult(string.Format("/home/QiangResult?msg={0}", HttpUtility.UrlEncode(msg)));
                 }
                 string myIp = Request.UserHostAddress;
-                // Each item has its own hash, keyed by the item id string, with one field per
-                // visitor address. Visitors behind one shared address count as a single entry.
-                var myShop = cache.GetHashValue<MoMyShopping>(shopId, myIp);
-                if (myShop != null)
+                lock (GrabLock)
                 {
-                    msg = "正在排队中，请稍后";
-                    return new RedirectResult(string.Format("/home/QiangResult?msg={0}", HttpUtility.UrlEncode(msg)));
-                }
-                myShop = new MoMyShopping()
-                {
-                    ShopId = shop.ShopId,
-                    UserId = myIp
-                };
-                // The visitor is pushed onto the per-item list first and only then recorded in the
-                // per-item hash. The hash entry is what the lookup above checks to turn away a
-                // second grab from the same address, so it is written only when the push succeeds.
-                if (cache.SetQueueOnList(shopId, Newtonsoft.Json.JsonConvert.SerializeObject(myShop)))
-                {
-                    // The hold uses the same value as the item entry in AddShopping (60 * 24 =
-                    // 1440).
-                    var isOk = cache.SetHashCache<MoMyShopping>(shopId, myIp, myShop, 1440);
-                    var count = cache.GetListCount(shopId);
-                    // The count is read after this visitor's push, so it includes the visitor. The
-                    // "queued" text without a number appears only when the list reports zero or
-                    // less.
-                    msg = count <= 0 ? "排队中，请稍后..." : string.Format("当前面有：{0}人抢单，排队中请稍后...", count);
+                    // Each item has its own hash, keyed by the item id string, with one field per
+                    // visitor address. Visitors behind one shared address count as a single entry.
+                    var myShop = cache.GetHashValue<MoMyShopping>(shopId, myIp);
+                    if (myShop != null)
+                    {
+                        msg = "正在排队中，请稍后";
+                        return new RedirectResult(string.Format("/home/QiangResult?msg={0}", HttpUtility.UrlEncode(msg)));
+                    }
+                    myShop = new MoMyShopping()
+                    {
+                        ShopId = shop.ShopId,
+                        UserId = myIp
+                    };
+                    // The visitor is pushed onto the per-item list first and only then recorded in the
+                    // per-item hash. The hash entry is what the lookup above checks to turn away a
+                    // second grab from the same address, so it is written only when the push succeeds.
+                    if (cache.SetQueueOnList(shopId, Newtonsoft.Json.JsonConvert.SerializeObject(myShop)))
+                    {
+                        // The hold uses the same value as the item entry in AddShopping (60 * 24 =
+                        // 1440).
+                        var isOk = cache.SetHashCache<MoMyShopping>(shopId, myIp, myShop, 1440);
+                        var count = cache.GetListCount(shopId);
+                        // The count is read after this visitor's push, so it includes the visitor. The
+                        // "queued" text without a number appears only when the list reports zero or
+                        // less.
+                        msg = count <= 0 ? "排队中，请稍后..." : string.Format("当前面有：{0}人抢单，排队中请稍后...", count);
+                    }
                 }
             }
             catch (Exception)

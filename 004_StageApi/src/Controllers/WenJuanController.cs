@@ -151,6 +151,7 @@ namespace Stage.Api.Controllers
                 }
                 catch (Exception ex)
                 {
+                    Com.Extend.StageClass._WrigLog(ex.ToString());
                 }
 
                 // save stays 0 when SaveChanges throws, so the respondent gets the failure
@@ -167,6 +168,7 @@ namespace Stage.Api.Controllers
             }
             catch (Exception ex)
             {
+                Com.Extend.StageClass._WrigLog(ex.ToString());
                 data.Msg = "外太空来的数据吧，我们找不到了，稍后重试吧";
             }
 
@@ -188,14 +190,16 @@ namespace Stage.Api.Controllers
         /// <summary>
         /// Takes the next key from T_Autokey for the table named after T, e.g. T_UserQuestion. It
         /// uses its own context, so the increment is committed at once, apart from the main
-        /// SaveChanges. It returns the stored value and then raises it by one. It throws if the
-        /// table has no row.
+        /// SaveChanges. It returns the stored value and then raises it by one, in one transaction
+        /// that holds the database's write lock, so two submissions never get the same key. It
+        /// throws if the table has no row.
         /// </summary>
         private long GetAutoKeyByTableName<T>(string tableName = null) where T : class, new()
         {
             tableName = tableName ?? typeof(T).Name;
             long keyId = 0;
             using (var db = new ZalteToQuestion())
+            using (var transaction = db.Database.BeginTransaction())
             {
                 var auto = db.T_Autokey.Where(b => b.TbName.Equals(tableName)).SingleOrDefault();
                 if (auto == null)
@@ -205,6 +209,7 @@ namespace Stage.Api.Controllers
                 keyId = auto.KeyId;
                 auto.KeyId += 1;
                 db.SaveChanges();
+                transaction.Commit();
 
             }
             return keyId;

@@ -62,9 +62,9 @@ namespace Stage.Api.Extend
                     // Link.
                     var ht = menulist.Where(b => !string.IsNullOrWhiteSpace(b.Link));
 
-                    // This is a case-insensitive containment test, so "/User/Edit" also matches a
-                    // menu link "/User/EditAll".
-                    bool isCon = ht.Any(b => b.Link.ToUpper().IndexOf(returnUrl.ToUpper()) >= 0);
+                    // The link's path, without its query string, must be the action's path; case
+                    // does not matter, and "/User/Edit" does not match a menu link "/User/EditAll".
+                    bool isCon = ht.Any(b => string.Equals(b.Link.Split('?')[0], returnUrl, StringComparison.OrdinalIgnoreCase));
 
                     if (!isCon)
                     {

@@ -11,9 +11,9 @@ namespace Stage.Api.Extend
     {
         public override void OnException(ExceptionContext filterContext)
         {
-            // 505 is used when the exception is not an HttpException, so any other failure reaches
+            // 500 is used when the exception is not an HttpException, so any other failure reaches
             // the error page with this code.
-            int nHttpCode = 505;
+            int nHttpCode = 500;
             string msg = string.Empty;
 
             Exception ex = filterContext.Exception;

@@ -185,7 +185,7 @@ namespace Stage.Api.Extend
                 }
                 if (moMenu.ListMenu.Count > 0)
                     //递归创建菜单
-                    strHtml.Append(RadioMenuByList(html, moMenu.ListMenu, name, rdDefVal, !isSelected ? isEnable : false, !isSelected ? nLoop++ : 0));
+                    strHtml.Append(RadioMenuByList(html, moMenu.ListMenu, name, rdDefVal, !isSelected ? isEnable : false, !isSelected ? nLoop + 1 : 0));
 
                 strHtml.Append("</li>");
             }
@@ -294,7 +294,7 @@ namespace Stage.Api.Extend
                     continue;
                 }
                 if (moMenu.ListMenu.Count > 0)
-                    strHtml.Append(CheckBoxMenuByList<T>(html, moMenu.ListMenu, name, checkList, defValFiled, isEnable, !doChecked ? nLoop++ : 0));
+                    strHtml.Append(CheckBoxMenuByList<T>(html, moMenu.ListMenu, name, checkList, defValFiled, isEnable, !doChecked ? nLoop + 1 : 0));
 
                 strHtml.Append("</li>");
             }

@@ -34,9 +34,10 @@ namespace Stage.Api.Extend
         /// </summary>
         private void Initing()
         {
-            // The container does not pass the kernel to its base scope, so its own GetService and
-            // GetServices run without a root.
+            // The kernel is also the root of the base scope, so the container's own GetService and
+            // GetServices resolve from it.
             kernel = new StandardKernel();
+            root = kernel;
         }
 
         /// <summary>

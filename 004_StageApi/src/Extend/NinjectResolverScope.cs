@@ -17,7 +17,7 @@ namespace Stage.Api.Extend
     /// </summary>
     public class NinjectResolverScope : IDependencyScope
     {
-        private IResolutionRoot root;
+        protected IResolutionRoot root;
         /// <summary>
         /// 构造函数
         /// </summary>
