@@ -1,4 +1,5 @@
 using System;
+using System.Net;
 using System.Net.Http;
 using System.Threading;
 using System.Xml;
@@ -71,14 +72,17 @@ namespace Stage.Com.Extend
                 // such as ConfClass<QMsmq>, has its own t, so each T gets one shared instance.
                 get
                 {
-                    T Default = t;
-                    if (Default == null)
+                    lock (Singleton_Lock)
                     {
-                        Default = new T();
-                    }
+                        T Default = t;
+                        if (Default == null)
+                        {
+                            Default = new T();
+                        }
 
-                    t = Default;
-                    return t;
+                        t = Default;
+                        return t;
+                    }
                 }
             }
 
@@ -231,7 +235,7 @@ namespace Stage.Com.Extend
             public HttpResponseMessage HttpGetAsync(string requestUri, int timeOut = 30)
             {
                 // Created up front so a failed request still returns an object that carries the
-                // error text. It keeps its default status 200 OK.
+                // error text, with the status of a server error.
                 HttpResponseMessage httpResponseMessage = new HttpResponseMessage();
                 try
                 {
@@ -257,6 +261,7 @@ namespace Stage.Com.Extend
                 catch (Exception ex)
                 {
                     // The exception message becomes the response body.
+                    httpResponseMessage.StatusCode = HttpStatusCode.InternalServerError;
                     httpResponseMessage.Content = new StringContent(ex.Message);
                 }
                 return httpResponseMessage;

@@ -17,8 +17,8 @@ namespace Stage.Com.Extend
         public static TService Scoped<TService>(this PublicClass.DesignPattern designPattern) where TService : class, new()
         {
             //每个线程独有变量，效率高，安全性好。利用线程隔离，不加锁
-            var serviceKey = typeof(TService).Name;
-            // Keyed only by the short type name, within the current call context, so no lock is
+            var serviceKey = typeof(TService).FullName;
+            // Keyed by the full type name, within the current call context, so no lock is
             // needed.
             var data = CallContext.GetData(serviceKey) as TService;
             if (null == data)

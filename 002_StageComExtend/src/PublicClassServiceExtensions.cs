@@ -21,9 +21,9 @@ namespace Stage.Com.Extend
         //单例
         public static TService Singleton<TService>(this PublicClass publicClass) where TService : class, new()
         {
-            // The key is the short type name only, so two service types with the same name in
-            // different namespaces share one slot and the cast below yields null for the other.
-            string key = typeof(TService).Name;
+            // The key is the full type name, so two service types with the same name in
+            // different namespaces keep their own slots.
+            string key = typeof(TService).FullName;
             TService t = CallContext.GetData(key) as TService;
             if (t == null)
             {

@@ -36,9 +36,9 @@ namespace Stage.Com.Extend
                 throw new Exception("创建Msmq队列需要指定队列：path");
             }
 
-            // Creates the queue when it does not exist yet, reusing a handle already held.
-            // Otherwise it opens the existing queue.
-            _msmq = !MessageQueue.Exists(ApiUrl) ? (_msmq ?? MessageQueue.Create(ApiUrl)) : new MessageQueue(ApiUrl);
+            // Creates the queue when it does not exist yet, otherwise opens the existing queue;
+            // either way a handle already held is reused.
+            _msmq = !MessageQueue.Exists(ApiUrl) ? (_msmq ?? MessageQueue.Create(ApiUrl)) : (_msmq ?? new MessageQueue(ApiUrl));
 
             //队列初始化
             _msmq.Formatter = new XmlMessageFormatter(new Type[] { typeof(string) });

@@ -57,7 +57,7 @@ namespace Stage.Com.Extend
         /// </summary>
         /// <param name="name">队列名称</param>
         /// <returns></returns>
-        public long Total(string name = "Redis_01")
+        public long Total(string name = "RabbitMQ_01")
         {
             if (con == null)
             {
@@ -115,7 +115,7 @@ namespace Stage.Com.Extend
         /// <param name="content">消息</param>
         /// <param name="name">队列名称</param>
         /// <returns></returns>
-        public bool Write(string content, string name = "RabbitMQ_Queue01")
+        public bool Write(string content, string name = "RabbitMQ_01")
         {
             if (con == null)
             {

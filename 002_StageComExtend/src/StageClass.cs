@@ -54,12 +54,12 @@ namespace Stage.Com.Extend
 
                     foreach (var item in list)
                     {
-                        // Rows are copied field by field before caching; Des is not copied, so
-                        // menus built from this cache always have a null Des.
+                        // Rows are copied field by field before caching.
                         menu.Add(new Stage.Model.MoMenu()
                         {
                             Id = item.Id,
                             ParentId = item.ParentId,
+                            Des = item.Des,
                             Icon = item.Icon,
                             IsEnable = item.IsEnable,
                             IsMenu = item.IsMenu,
@@ -86,9 +86,9 @@ namespace Stage.Com.Extend
             }
             catch (Exception ex)
             {
-                // Any failure, cache or database, is replaced by this exception and the original
-                // one is discarded.
-                throw new Exception("还能再坑点么");
+                // Any failure, cache or database, is reported by this exception, with the original
+                // one as its inner exception.
+                throw new Exception("还能再坑点么", ex);
             }
 
             return listResults;
@@ -106,13 +106,13 @@ namespace Stage.Com.Extend
             {
                 using (StageEntities context = new StageEntities())
                 {
-                    // Any database error is swallowed and an empty list is returned, so callers
-                    // cannot tell failure from no roles.
+                    // A database error goes on to the caller, so failure is not taken for no roles.
                     list = context.MoRoles.ToList();
                 }
             }
             catch (Exception ex)
             {
+                throw;
             }
 
             return list;

@@ -338,10 +338,10 @@ namespace Stage.Com.Extend
 
                 var request = HttpContext.Current.Request;
 
-                // Missing values fall back to 15 per page and page 1. A non-numeric value makes
-                // Convert throw, and a pageSize of 0 makes the division below throw.
-                this.PageSize = string.IsNullOrWhiteSpace(request.Params["pageSize"]) ? 15 : Convert.ToInt32(request.Params["pageSize"]);
-                this.CurrentPage = string.IsNullOrWhiteSpace(request.Params["currentPage"]) ? 1 : Convert.ToInt32(request.Params["currentPage"]);
+                // Missing, non-numeric or non-positive values fall back to 15 per page and page 1.
+                int nPageSize, nCurrentPage;
+                this.PageSize = int.TryParse(request.Params["pageSize"], out nPageSize) && nPageSize > 0 ? nPageSize : 15;
+                this.CurrentPage = int.TryParse(request.Params["currentPage"], out nCurrentPage) && nCurrentPage > 0 ? nCurrentPage : 1;
 
                 int nCount = query.Count();
                 // Ceiling division: 31 rows at 15 per page gives 2 + 1 = 3 pages.
