@@ -8,6 +8,7 @@ using System.Net.Http;
 using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using Stage.Com.Extend;
 using StackExchange.Redis;
@@ -179,6 +180,18 @@ namespace Stage.Tests
                 browser.Json("/WenJuan/WenJuan", "SubId", "1", "rd_1", "99");
                 Assert.Equal(before1 + 1, count(1));
                 Assert.Equal("穿越了，没找到你填写的问卷", (string)browser.Json("/WenJuan/WenJuan", "SubId", "999")["Msg"]);
+
+                // Submissions at the same time each get their own keys.
+                ServicePointManager.FindServicePoint(new Uri(Browser.Site)).ConnectionLimit = 6;
+                using (var client = new HttpClient())
+                {
+                    var posts = Enumerable.Range(0, 6).Select(i => client.PostAsync(Browser.Site + "/WenJuan/WenJuan",
+                        new FormUrlEncodedContent(new Dictionary<string, string> { { "SubId", "1" }, { "txt_3", "同时" } })));
+                    foreach (var reply in Task.WhenAll(posts).Result)
+                    {
+                        Assert.Equal("保存成功，谢谢您的支持！", (string)JObject.Parse(reply.Content.ReadAsStringAsync().Result)["Msg"]);
+                    }
+                }
             }
         }
 
@@ -191,6 +204,8 @@ namespace Stage.Tests
                 Assert.Equal("/error", browser.Path);
                 Assert.Contains("出错了 404", page);
                 Assert.Contains("找不到路了", page);
+                Assert.Contains("<a href=\"http://localhost:1001/Subject/Index\">", browser.Get("/Error?redirectUrl=/Subject/Index"));
+                Assert.DoesNotContain("other.localhost", browser.Get("/Error?redirectUrl=http://other.localhost/Subject/Index"));
             }
         }
 
@@ -242,11 +257,13 @@ namespace Stage.Tests
                 Assert.Contains("你已在排队", browser.Get("/Home/QiangYiFu?quId=" + shopId));
                 Assert.Equal("当前面有：2人抢单，排队中请稍后...", GrabFrom("127.0.0.2", shopId));
                 Assert.Contains("该商品已不存在", browser.Post("/Home/QiangYiFu", "ShopId", "1"));
+                // Grabs posted at the same time from one address queue it once.
+                Task.WaitAll(Enumerable.Range(0, 6).Select(i => Task.Run(() => GrabFrom("127.0.0.3", shopId))).ToArray());
 
                 using (var redis = ConnectionMultiplexer.Connect("localhost:6379"))
                 {
                     var queue = redis.GetDatabase().ListRange("List_" + shopId).Select(b => JObject.Parse(b)).ToList();
-                    Assert.Equal(new[] { "127.0.0.1", "127.0.0.2" }, queue.Select(b => (string)b["UserId"]));
+                    Assert.Equal(new[] { "127.0.0.1", "127.0.0.2", "127.0.0.3" }, queue.Select(b => (string)b["UserId"]));
                     Assert.All(queue, b => Assert.Equal(shopId, (long)b["ShopId"]));
                 }
             }

@@ -72,6 +72,13 @@ namespace Stage.Tests
             var res3 = await new WeldaRexClient("demo", "secret", "key", "http://localhost:9/none").GetCityByIP(new SdkModel.MoPositionRequest());
             Assert.Equal("IP不能为空", res3.Msg);
         }
+
+        [Fact]
+        public void FailedGetIsNoSuccess()
+        {
+            Assert.Equal(HttpStatusCode.InternalServerError, new PublicClass.HttpClass().HttpGetAsync("http://127.0.0.1:9/none", 5).StatusCode);
+            Assert.Equal(HttpStatusCode.InternalServerError, Stage.Com.Extend.PublicClass.HttpClass.Current.HttpGetAsync("http://127.0.0.1:9/none", 5).StatusCode);
+        }
     }
 
     public class SsoTests : TestBase
@@ -100,6 +107,9 @@ namespace Stage.Tests
             var url = client.SsoMiddleWareServer(new MoSsoUser { Id = 5, Name = "五" }, "http://app.localhost/home?a=1&token=old", ref token);
             Assert.Matches("^[0-9a-f]{32}$", token);
             Assert.Equal("http://app.localhost/home?a=1&token=" + token, url);
+            // Another token between two parameters goes; the rest of the address stays as it was.
+            url = client.SsoMiddleWareServer(new MoSsoUser { Id = 5, Name = "五" }, "http://app.localhost/home?a=1&token=old&b=%26c", ref token);
+            Assert.Equal("http://app.localhost/home?a=1&b=%26c&token=" + token, url);
 
             // The application comes back with the token and finds the user; the cookie keeps it.
             var context = Context("token=" + token);

@@ -97,11 +97,28 @@ namespace Stage.Tests
             var html = StageClass.GetMenuHtml(new List<StageModel.MoMenu> { new StageModel.MoMenu { Id = 2 } });
             Assert.Contains("问卷管理", html);
             Assert.Contains("data-url='/Subject/Index?token=s1'", html);
+            Assert.Contains("data-des='问卷和题库科目'", html);
             Assert.DoesNotContain("题目管理", html);
 
             var disabledOnly = StageClass.GetMenuHtml(new List<StageModel.MoMenu> { new StageModel.MoMenu { Id = 4 } });
             Assert.DoesNotContain("<li", disabledOnly);
             Assert.Equal("", StageClass.GetMenuHtml(new List<StageModel.MoMenu>()));
+        }
+
+        [Fact]
+        public void AnActionNeedsItsOwnMenuLink()
+        {
+            var context = new System.Web.Mvc.ControllerContext { HttpContext = new HttpContextWrapper(TestDb.Request("http://localhost/Subject/Index")) };
+            context.HttpContext.Request.Cookies.Add(new HttpCookie("Sid", "perm_" + Guid.NewGuid().ToString("N")));
+            var index = new System.Web.Mvc.ReflectedControllerDescriptor(typeof(SubjectController)).GetCanonicalActions().First(b => b.ActionName == "Index");
+            Func<string, System.Web.Mvc.ActionResult> check = link =>
+            {
+                var user = new StageModel.MoUserData { Menus = new List<StageModel.MoMenu> { new StageModel.MoMenu { Link = link } } };
+                CacheRepository.Current().SetCache(context.HttpContext.Request.Cookies["Sid"].Value, user, 1);
+                return CheckActionLoginAttribute.CheckLoginAndMenu(index, context, true);
+            };
+            Assert.Null(check("/subject/index?x=1"));
+            Assert.Equal("/Error?msg=无权限访问该地址", ((System.Web.Mvc.RedirectResult)check("/Subject/IndexAll")).Url);
         }
 
         [Fact]
@@ -142,6 +159,22 @@ namespace Stage.Tests
 
     public class ZalteToQuestionTests : TestBase
     {
+        private class QuestionControllerOf : QuestionController
+        {
+            public QuestionControllerOf(int operatorId)
+            {
+                _userData = new StageModel.MoUserData { Id = operatorId };
+            }
+        }
+
+        [Fact]
+        public void ChartDataIsOnlyTheOperatorsOwn()
+        {
+            TestDb.Ensure();
+            Assert.Equal(3, ((IEnumerable<object>)((StageModel.MoData)new QuestionControllerOf(1).QuestionChartsData(1).Data).Data).Count());
+            Assert.Empty((IEnumerable<object>)((StageModel.MoData)new QuestionControllerOf(2).QuestionChartsData(1).Data).Data);
+        }
+
         [Fact]
         public void SubjectWithQuestionsAnswersAndSubmissions()
         {
