@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
 # The project's one command: ./stage.sh test | start | stop
 #   test   installs what is missing, builds, starts as start does, runs the tests, stops what it started
-#   start  installs what is missing, builds, makes 004_StageApi/App_Data/stage.db from Stage.sql when it is
+#   start  installs what is missing, builds, makes Stage.Api/App_Data/stage.db from Stage.sql when it is
 #          absent, starts redis-server, the stand-ins of stubs/ and the site at http://localhost:1001
 #          (nginx in front of fastcgi-mono-server4)
 #   stop   stops what start started
@@ -36,7 +36,7 @@ start_redis() {
   fi
 }
 
-SITE="$ROOT/004_StageApi"
+SITE="$ROOT/Stage.Api"
 
 make_db() {
   [ -f "$SITE/App_Data/stage.db" ] || sqlite3 "$SITE/App_Data/stage.db" < "$SITE/App_Data/Stage.sql"
