@@ -17,34 +17,34 @@ namespace Stage.Model
             // still be reassigned to null.
             this.ImgCode = new List<MoImgCode>();
         }
-        private string takeIndex;
-        public string Code { get => takeIndex; set => takeIndex = value; }
+        private string code;
+        public string Code { get => code; set => code = value; }
         /// <summary>
         /// Image bytes are null until assigned; nothing here fills them.
         /// </summary>
-        private byte[] takeStream;
-        public byte[] CodeStream { get => takeStream; set => takeStream = value; }
+        private byte[] codeStream;
+        public byte[] CodeStream { get => codeStream; set => codeStream = value; }
     }
     /// <summary>
     /// 验证图片
     /// </summary>
     public class MoImgCode
     {
-        private string takeIndex;
-        public string Index { get => takeIndex; set => takeIndex = value; }
-        private string takeIndexType;
-        public string IndexType { get => takeIndexType; set => takeIndexType = value; }
-        private string takeImgUrl;
-        public string ImgUrl { get => takeImgUrl; set => takeImgUrl = value; }
+        private string index;
+        public string Index { get => index; set => index = value; }
+        private string indexType;
+        public string IndexType { get => indexType; set => indexType = value; }
+        private string imgUrl;
+        public string ImgUrl { get => imgUrl; set => imgUrl = value; }
         /// <summary>
         /// Point is a struct, so an unset point reads as (0,0) and cannot be told apart from a real
         /// origin click.
         /// </summary>
-        private Point takePoint_A;
-        public Point Point_A { get => takePoint_A; set => takePoint_A = value; }
-        private Point takePoint_B;
-        public Point Point_B { get => takePoint_B; set => takePoint_B = value; }
-        private bool takeIsChoice;
-        public bool IsChoice { get => takeIsChoice; set => takeIsChoice = value; }
+        private Point point_a;
+        public Point Point_A { get => point_a; set => point_a = value; }
+        private Point point_b;
+        public Point Point_B { get => point_b; set => point_b = value; }
+        private bool isChoice;
+        public bool IsChoice { get => isChoice; set => isChoice = value; }
     }
 }

@@ -9,9 +9,9 @@ namespace Stage.Model
         /// Held as raw text; nothing here trims or checks it, so an empty or null city passes
         /// through unchanged.
         /// </summary>
-        private string takeCity;
+        private string city;
 
-        public string City { get => takeCity; set => takeCity = value; }
+        public string City { get => city; set => city = value; }
     }
 
     /// <summary>
@@ -23,28 +23,28 @@ namespace Stage.Model
         /// Every value is a plain string with no unit or number parsing. Callers must convert
         /// temperature, humidity and wind values themselves.
         /// </summary>
-        private string takeProvince;
-        private string takeCity;
-        private string takeCityCode;
-        private string takeWeather;
-        private string takeTemperature;
-        private string takeWinddirection;
-        private string takeWindpower;
-        private string takeHumidity;
+        private string province;
+        private string city;
+        private string cityCode;
+        private string weather;
+        private string temperature;
+        private string winddirection;
+        private string windpower;
+        private string humidity;
         /// <summary>
         /// Kept as text, not DateTime, so its format is whatever the producer wrote.
         /// </summary>
-        private string takeCreateTime;
+        private string createTime;
 
-        public string Province { get => takeProvince; set => takeProvince = value; }
-        public string City { get => takeCity; set => takeCity = value; }
-        public string CityCode { get => takeCityCode; set => takeCityCode = value; }
-        public string Weather { get => takeWeather; set => takeWeather = value; }
-        public string Temperature { get => takeTemperature; set => takeTemperature = value; }
-        public string Winddirection { get => takeWinddirection; set => takeWinddirection = value; }
-        public string Windpower { get => takeWindpower; set => takeWindpower = value; }
-        public string Humidity { get => takeHumidity; set => takeHumidity = value; }
-        public string CreateTime { get => takeCreateTime; set => takeCreateTime = value; }
+        public string Province { get => province; set => province = value; }
+        public string City { get => city; set => city = value; }
+        public string CityCode { get => cityCode; set => cityCode = value; }
+        public string Weather { get => weather; set => weather = value; }
+        public string Temperature { get => temperature; set => temperature = value; }
+        public string Winddirection { get => winddirection; set => winddirection = value; }
+        public string Windpower { get => windpower; set => windpower = value; }
+        public string Humidity { get => humidity; set => humidity = value; }
+        public string CreateTime { get => createTime; set => createTime = value; }
     }
 
     /// <summary>
@@ -55,25 +55,25 @@ namespace Stage.Model
         /// <summary>
         /// Not parsed or validated here; any string, including an empty one, is accepted.
         /// </summary>
-        private string takeIp;
-        public string Ip { get => takeIp; set => takeIp = value; }
+        private string ip;
+        public string Ip { get => ip; set => ip = value; }
     }
     /// <summary>
     /// 获取地理位置的返回
     /// </summary>
     public class MoPositionResponse : MoZalteToBaseResponse
     {
-        private string takeProvince;
-        private string takeCity;
-        private string takeCityCode;
+        private string province;
+        private string city;
+        private string cityCode;
         /// <summary>
         /// A single string; its coordinate layout is not parsed or checked by this class.
         /// </summary>
-        private string takeRectanglePosition;
-        public string Province { get => takeProvince; set => takeProvince = value; }
-        public string City { get => takeCity; set => takeCity = value; }
-        public string CityCode { get => takeCityCode; set => takeCityCode = value; }
-        public string RectanglePosition { get => takeRectanglePosition; set => takeRectanglePosition = value; }
+        private string rectanglePosition;
+        public string Province { get => province; set => province = value; }
+        public string City { get => city; set => city = value; }
+        public string CityCode { get => cityCode; set => cityCode = value; }
+        public string RectanglePosition { get => rectanglePosition; set => rectanglePosition = value; }
 
     }
 }

@@ -5,13 +5,13 @@ namespace Stage.Model
     /// </summary>
     public class Mo2WeiMaRequest : MoZalteToBaseRequest
     {
-        private string takeContent;
+        private string content;
         /// <summary>
         /// The logo is optional, so this may stay null when no logo is wanted.
         /// </summary>
-        private byte[]  takeLogoStream;
-        public string Content { get => takeContent; set => takeContent = value; }
-        public byte[] LogoStream { get => takeLogoStream; set => takeLogoStream = value; }
+        private byte[]  logoStream;
+        public string Content { get => content; set => content = value; }
+        public byte[] LogoStream { get => logoStream; set => logoStream = value; }
     }
 
     /// <summary>
@@ -22,10 +22,10 @@ namespace Stage.Model
         /// <summary>
         /// Holds the encoded image bytes. The download URL is a separate string.
         /// </summary>
-        private byte[] takeStream2WeiMa;
-        private string takeWeiMa2DownUrl;
+        private byte[] stream2WeiMa;
+        private string weiMa2DownUrl;
 
-        public byte[] Stream2WeiMa { get => takeStream2WeiMa; set => takeStream2WeiMa = value; }
-        public string WeiMa2DownUrl { get => takeWeiMa2DownUrl; set => takeWeiMa2DownUrl = value; }
+        public byte[] Stream2WeiMa { get => stream2WeiMa; set => stream2WeiMa = value; }
+        public string WeiMa2DownUrl { get => weiMa2DownUrl; set => weiMa2DownUrl = value; }
     }
 }
