@@ -315,7 +315,7 @@ namespace Stage.Com.Extend
         /// </summary>
         /// <param name="content"></param>
         /// <returns></returns>
-        public static async Task<bool> _WrigLogAsync(string content)
+        public static async Task<bool> _WriteLogAsync(string content)
         {
             bool tag = false;
             try
@@ -351,7 +351,7 @@ namespace Stage.Com.Extend
         /// </summary>
         /// <param name="content"></param>
         /// <returns></returns>
-        public static bool _WrigLog(string content)
+        public static bool _WriteLog(string content)
         {
             bool tag = false;
             try

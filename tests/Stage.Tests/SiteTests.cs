@@ -126,9 +126,9 @@ namespace Stage.Tests
         {
             Assert.Equal("问卷管理员", Assert.Single(StageClass.GetAllRoles()).Name);
 
-            Assert.False(StageClass._WrigLog("no request"));
+            Assert.False(StageClass._WriteLog("no request"));
             TestDb.Request("http://localhost:1001/Home/Index", "a=1");
-            Assert.True(StageClass._WrigLog("日志"));
+            Assert.True(StageClass._WriteLog("日志"));
             using (var db = new StageEntities())
             {
                 var log = db.MoLogs.Single(b => b.LogContent == "日志");

@@ -151,7 +151,7 @@ namespace Stage.Api.Controllers
                 }
                 catch (Exception ex)
                 {
-                    Com.Extend.StageClass._WrigLog(ex.ToString());
+                    Com.Extend.StageClass._WriteLog(ex.ToString());
                 }
 
                 // save stays 0 when SaveChanges throws, so the respondent gets the failure
@@ -168,7 +168,7 @@ namespace Stage.Api.Controllers
             }
             catch (Exception ex)
             {
-                Com.Extend.StageClass._WrigLog(ex.ToString());
+                Com.Extend.StageClass._WriteLog(ex.ToString());
                 data.Msg = "外太空来的数据吧，我们找不到了，稍后重试吧";
             }
 
