@@ -107,10 +107,10 @@ namespace WeldaRex.SDK
                 using (var httpClient = new HttpClient())
                 {
                     httpClient.Timeout = TimeSpan.FromSeconds(60);
-                    using (var content2 = new StringContent(content, System.Text.Encoding.UTF8, "application/x-www-form-urlencoded"))
+                    using (var httpContent = new StringContent(content, System.Text.Encoding.UTF8, "application/x-www-form-urlencoded"))
                     {
-                        content2.Headers.ContentType = new MediaTypeHeaderValue("application/json");
-                        var responseMessage = await httpClient.PostAsync(ApiUrl + "/WenZiValidateCode", content2);
+                        httpContent.Headers.ContentType = new MediaTypeHeaderValue("application/json");
+                        var responseMessage = await httpClient.PostAsync(ApiUrl + "/WenZiValidateCode", httpContent);
                         responseMessage.EnsureSuccessStatusCode();
                         using (Stream stream = await responseMessage.Content.ReadAsStreamAsync())
                         using (StreamReader sr = new StreamReader(stream))
@@ -152,10 +152,10 @@ namespace WeldaRex.SDK
                 using (var httpClient = new HttpClient())
                 {
                     httpClient.Timeout = TimeSpan.FromSeconds(60);
-                    using (var content2 = new StringContent(content, System.Text.Encoding.UTF8, "application/x-www-form-urlencoded"))
+                    using (var httpContent = new StringContent(content, System.Text.Encoding.UTF8, "application/x-www-form-urlencoded"))
                     {
-                        content2.Headers.ContentType = new MediaTypeHeaderValue("application/json");
-                        var responseMessage = await httpClient.PostAsync(ApiUrl + "/TuPianValidateCode", content2);
+                        httpContent.Headers.ContentType = new MediaTypeHeaderValue("application/json");
+                        var responseMessage = await httpClient.PostAsync(ApiUrl + "/TuPianValidateCode", httpContent);
                         responseMessage.EnsureSuccessStatusCode();
                         using (Stream stream = await responseMessage.Content.ReadAsStreamAsync())
                         using (StreamReader sr = new StreamReader(stream))
@@ -201,10 +201,10 @@ namespace WeldaRex.SDK
                 using (var httpClient = new HttpClient())
                 {
                     httpClient.Timeout = TimeSpan.FromSeconds(60);
-                    using (var content2 = new StringContent(content, System.Text.Encoding.UTF8, "application/x-www-form-urlencoded"))
+                    using (var httpContent = new StringContent(content, System.Text.Encoding.UTF8, "application/x-www-form-urlencoded"))
                     {
-                        content2.Headers.ContentType = new MediaTypeHeaderValue("application/json");
-                        var responseMessage = await httpClient.PostAsync(ApiUrl + "/GetWeather", content2);
+                        httpContent.Headers.ContentType = new MediaTypeHeaderValue("application/json");
+                        var responseMessage = await httpClient.PostAsync(ApiUrl + "/GetWeather", httpContent);
                         responseMessage.EnsureSuccessStatusCode();
                         using (Stream stream = await responseMessage.Content.ReadAsStreamAsync())
                         using (StreamReader sr = new StreamReader(stream))
@@ -250,10 +250,10 @@ namespace WeldaRex.SDK
                 using (var httpClient = new HttpClient())
                 {
                     httpClient.Timeout = TimeSpan.FromSeconds(60);
-                    using (var content2 = new StringContent(content, System.Text.Encoding.UTF8, "application/x-www-form-urlencoded"))
+                    using (var httpContent = new StringContent(content, System.Text.Encoding.UTF8, "application/x-www-form-urlencoded"))
                     {
-                        content2.Headers.ContentType = new MediaTypeHeaderValue("application/json");
-                        var responseMessage = await httpClient.PostAsync(ApiUrl + "/GetCityByIP", content2);
+                        httpContent.Headers.ContentType = new MediaTypeHeaderValue("application/json");
+                        var responseMessage = await httpClient.PostAsync(ApiUrl + "/GetCityByIP", httpContent);
                         responseMessage.EnsureSuccessStatusCode();
                         using (Stream stream = await responseMessage.Content.ReadAsStreamAsync())
                         using (StreamReader sr = new StreamReader(stream))
@@ -299,10 +299,10 @@ namespace WeldaRex.SDK
                 using (var httpClient = new HttpClient())
                 {
                     httpClient.Timeout = TimeSpan.FromSeconds(60);
-                    using (var content2 = new StringContent(content, System.Text.Encoding.UTF8, "application/x-www-form-urlencoded"))
+                    using (var httpContent = new StringContent(content, System.Text.Encoding.UTF8, "application/x-www-form-urlencoded"))
                     {
-                        content2.Headers.ContentType = new MediaTypeHeaderValue("application/json");
-                        var responseMessage = await httpClient.PostAsync(ApiUrl + "/Create2WeiMa", content2);
+                        httpContent.Headers.ContentType = new MediaTypeHeaderValue("application/json");
+                        var responseMessage = await httpClient.PostAsync(ApiUrl + "/Create2WeiMa", httpContent);
                         responseMessage.EnsureSuccessStatusCode();
                         using (Stream stream = await responseMessage.Content.ReadAsStreamAsync())
                         using (StreamReader sr = new StreamReader(stream))

@@ -75,8 +75,8 @@ namespace Stage.Api.Controllers
                 {
                     // Blank hash values are skipped, not deserialized.
                     if (string.IsNullOrWhiteSpace(item)) continue;
-                    var shapping = JsonConvert.DeserializeObject<MoShopping>(item);
-                    list.Add(shapping);
+                    var shopping = JsonConvert.DeserializeObject<MoShopping>(item);
+                    list.Add(shopping);
                 }
             }
             return View(list);

@@ -216,7 +216,7 @@ namespace Stage.Api.Controllers
             }
             var subIdVal = Convert.ToInt32(subId);
             var t_Questions = db.T_Question.Where(q => q.SubId == subIdVal&&q.Status!=2&&q.T_Subject.OperatorId == _userData.Id);
-            data.Data = t_Questions.Select(q => new { nType = q.Ntype, quId = q.QuId, title = q.Title, count = db.T_UserQuestion.Where(q01 => q01.QuId == q.QuId).Count() });
+            data.Data = t_Questions.Select(q => new { nType = q.Ntype, quId = q.QuId, title = q.Title, count = db.T_UserQuestion.Where(userQuestion => userQuestion.QuId == q.QuId).Count() });
             data.IsOk = true;
             data.Msg = "获取数据成功";
             return Json(data, JsonRequestBehavior.AllowGet);

@@ -60,13 +60,13 @@ namespace Stage.Api.Extend
 
                     // Blank links are skipped, which also keeps ToUpper from running on a null
                     // Link.
-                    var ht = menulist.Where(b => !string.IsNullOrWhiteSpace(b.Link));
+                    var links = menulist.Where(b => !string.IsNullOrWhiteSpace(b.Link));
 
                     // The link's path, without its query string, must be the action's path; case
                     // does not matter, and "/User/Edit" does not match a menu link "/User/EditAll".
-                    bool isCon = ht.Any(b => string.Equals(b.Link.Split('?')[0], returnUrl, StringComparison.OrdinalIgnoreCase));
+                    bool isContain = links.Any(b => string.Equals(b.Link.Split('?')[0], returnUrl, StringComparison.OrdinalIgnoreCase));
 
-                    if (!isCon)
+                    if (!isContain)
                     {
                         return new RedirectResult(string.Format("{0}", "/Error?msg=无权限访问该地址"));
                     }

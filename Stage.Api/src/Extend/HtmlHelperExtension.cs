@@ -222,24 +222,24 @@ namespace Stage.Api.Extend
                 object oVal = ty.GetProperty(orgFiledVal).GetValue(o, null);
                 object oText = ty.GetProperty(orgFiledText).GetValue(o, null);
 
-                bool d = false;
+                bool isChecked = false;
                 if (destList != null)
                 {
-                    foreach (TT d1 in destList)
+                    foreach (TT dest in destList)
                     {
-                        Type ty1 = d1.GetType();
-                        object oVal1 = ty1.GetProperty(destFiled).GetValue(d1, null);
+                        Type destType = dest.GetType();
+                        object destVal = destType.GetProperty(destFiled).GetValue(dest, null);
                         // The match ignores case and compares text, so "ab" matches "AB" and the
                         // number 5 matches "5". A null value on either side throws.
-                        if (oVal.ToString().ToUpper().Equals(oVal1.ToString().ToUpper()))
+                        if (oVal.ToString().ToUpper().Equals(destVal.ToString().ToUpper()))
                         {
-                            d = true;
+                            isChecked = true;
                             break;
                         }
                     }
                 }
                 strHtml.AppendFormat("<label><input type='checkbox' name='{0}' value='{1}' {3} />{2}</label>",
-                    name, HttpUtility.HtmlEncode(oVal), HttpUtility.HtmlEncode(oText), d ? "checked='checked'" : "");
+                    name, HttpUtility.HtmlEncode(oVal), HttpUtility.HtmlEncode(oText), isChecked ? "checked='checked'" : "");
 
             }
             strHtml.Append("</div>");

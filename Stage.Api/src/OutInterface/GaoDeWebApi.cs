@@ -111,7 +111,7 @@ namespace Stage.Api.OutInterface
                         response.Msg = "获取信息失败，请稍后重试";
                         return response;
                     }
-                    var rootObj = JsonConvert.DeserializeObject<Rootobject01>(respStr);
+                    var rootObj = JsonConvert.DeserializeObject<IpRootobject>(respStr);
                     if (rootObj.status != "1")
                     {
                         response.Msg = "获取信息失败，请稍后重试";
@@ -157,7 +157,7 @@ namespace Stage.Api.OutInterface
         }
 
 
-        public class Rootobject01
+        public class IpRootobject
         {
             public string status { get; set; }
             public string info { get; set; }
