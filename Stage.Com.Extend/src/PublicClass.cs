@@ -53,13 +53,11 @@ namespace Stage.Com.Extend
             /// </summary>
             public static T GetInstance(T t)
             {
-                T Default = t;
                 if (t == null)
                 {
-                    Default = new T();
+                    t = new T();
                 }
 
-                t = Default;
                 return t;
             }
 
@@ -74,13 +72,11 @@ namespace Stage.Com.Extend
                 {
                     lock (Singleton_Lock)
                     {
-                        T Default = t;
-                        if (Default == null)
+                        if (t == null)
                         {
-                            Default = new T();
+                            t = new T();
                         }
 
-                        t = Default;
                         return t;
                     }
                 }

@@ -36,8 +36,7 @@ namespace Stage.Com.Extend
         //实体采用简单工厂方法)
         public static TService FactoryNew<TService, TImplementation>(this PublicClass publicClass) where TService : class where TImplementation : class, TService, new()
         {
-            // The constraint guarantees the cast succeeds.
-            return new TImplementation() as TService;
+            return new TImplementation();
         }
     }    
 }

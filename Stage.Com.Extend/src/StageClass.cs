@@ -25,8 +25,6 @@ namespace Stage.Com.Extend
         /// <returns></returns>
         public static List<StageModel.MoMenu> GetAllMenus(bool isEnable = false)
         {
-            string cache_key = KeyMenuAll;// 缓存菜单的key
-
             List<StageModel.MoMenu> listResults = new List<StageModel.MoMenu>();
 
             List<Stage.Model.MoMenu> menu = new List<Stage.Model.MoMenu>();
@@ -34,7 +32,7 @@ namespace Stage.Com.Extend
             {
                 // The cache holds the flat, unfiltered row list; hierarchy and the enabled filter
                 // are rebuilt on every call, so one cache entry serves both isEnable values.
-                menu = CacheRepository.Current(CacheType.RedisCache).GetCache<List<Stage.Model.MoMenu>>(cache_key, false);
+                menu = CacheRepository.Current(CacheType.RedisCache).GetCache<List<Stage.Model.MoMenu>>(KeyMenuAll, false);
                 // A miss or an expired entry returns null and triggers a database reload; an empty
                 // cached list is not null and is used as is.
                 if (menu == null)
@@ -69,7 +67,7 @@ namespace Stage.Com.Extend
                         });
                     }
                     // 保存到缓存
-                    CacheRepository.Current(CacheType.RedisCache).SetCache<List<Stage.Model.MoMenu>>(cache_key, menu, 300, false);
+                    CacheRepository.Current(CacheType.RedisCache).SetCache<List<Stage.Model.MoMenu>>(KeyMenuAll, menu, 300, false);
                 }
 
                 if (isEnable)
@@ -249,7 +247,7 @@ namespace Stage.Com.Extend
 
                     // Drops a folder whose rendered subtree has no list items, meaning no allowed
                     // leaves below it.
-                    if (string.IsNullOrWhiteSpace(direModal.ToString()) || !direModal.ToString().Contains("li"))
+                    if (string.IsNullOrWhiteSpace(direModal) || !direModal.Contains("li"))
                     {
                         continue;
                     }

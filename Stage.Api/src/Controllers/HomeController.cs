@@ -103,7 +103,7 @@ namespace Stage.Api.Controllers
                 shopping.ShopId = Convert.ToInt64(DateTime.Now.ToString("MMddHHmmssfff"));
                 // Items live in the single "Shopping" hash under their id string, which is the key
                 // QiangYiFu reads back.
-                var isOk = cache.SetHashCache<MoShopping>(ShoppingHashId, shopping.ShopId.ToString(), shopping, 60 * 24);
+                cache.SetHashCache<MoShopping>(ShoppingHashId, shopping.ShopId.ToString(), shopping, 60 * 24);
                 return RedirectToAction("Shops");
             }
             return View(shopping);
@@ -181,7 +181,7 @@ namespace Stage.Api.Controllers
                     {
                         // The hold uses the same value as the item entry in AddShopping (60 * 24 =
                         // 1440).
-                        var isOk = cache.SetHashCache<MoMyShopping>(shopId, myIp, myShop, 1440);
+                        cache.SetHashCache<MoMyShopping>(shopId, myIp, myShop, 1440);
                         var count = cache.GetListCount(shopId);
                         // The count is read after this visitor's push, so it includes the visitor. The
                         // "queued" text without a number appears only when the list reports zero or
@@ -282,8 +282,7 @@ namespace Stage.Api.Controllers
 
             var stuClass = factory.GetPeople(Stage.Api.FactoryPattern.SimpleFactory.EmPeople.学生);
             stuClass.Name = "小明3";
-            var stuSay = stuClass.Say($"我是{stuClass.Name}，老师您好。");
-            sb.AppendFormat("{0}", stuSay);
+            sb.AppendFormat("{0}", stuClass.Say($"我是{stuClass.Name}，老师您好。"));
 
             var stuClass2 = factory.GetPeople(Stage.Api.FactoryPattern.SimpleFactory.EmPeople.学生);
             stuClass2.Name = "小明4";

@@ -21,8 +21,7 @@ namespace Stage.Api.Controllers
 
         private async Task<T_Subject> GetSubjectById(int? subId)
         {
-            T_Subject tSubject = await db.T_Subject.SingleOrDefaultAsync(b => b.OperatorId == _userData.Id && b.SubId == subId);
-            return tSubject;
+            return await db.T_Subject.SingleOrDefaultAsync(b => b.OperatorId == _userData.Id && b.SubId == subId);
         }
         /// <summary>
         /// 查询题目
@@ -105,7 +104,7 @@ namespace Stage.Api.Controllers
                 await db.SaveChangesAsync();
                 return RedirectToAction("Index", new { subId = t_question.SubId });
             }
-            T_Subject t_Subject =await GetSubjectById(new int?( t_question.SubId));
+            T_Subject t_Subject =await GetSubjectById(t_question.SubId);
             if (t_Subject == null)
             {
                 return HttpNotFound();

@@ -112,10 +112,9 @@ namespace Stage.Api.Controllers
             MoWeatherResponse res = new MoWeatherResponse();
             try
             {
-                var tempApi = PublicClass.ConfClass<GaoDeWebApi>.Current;
                 // The request is passed through unchanged, and the service result replaces the
                 // default response.
-                res = tempApi.GetWeather(request);
+                res = PublicClass.ConfClass<GaoDeWebApi>.Current.GetWeather(request);
             }
             catch (System.Exception)
             {
@@ -138,10 +137,9 @@ namespace Stage.Api.Controllers
             MoPositionResponse res = new MoPositionResponse();
             try
             {
-                var tempApi = PublicClass.ConfClass<GaoDeWebApi>.Current;
                 // Same pattern as the weather call: a thrown call leaves the default response with
                 // a message.
-                res = tempApi.GetCityByIP(request);
+                res = PublicClass.ConfClass<GaoDeWebApi>.Current.GetCityByIP(request);
             }
             catch (System.Exception)
             {
@@ -162,10 +160,9 @@ namespace Stage.Api.Controllers
             Mo2WeiMaResponse res = new Mo2WeiMaResponse();
             try
             {
-                var tempApi = PublicClass.ConfClass<WeiMa2Api>.Current;
                 // The request is passed through unchanged, and the returned object becomes the
                 // response.
-                res = tempApi.Create2WeiMa(request);
+                res = PublicClass.ConfClass<WeiMa2Api>.Current.Create2WeiMa(request);
             }
             catch (System.Exception)
             {

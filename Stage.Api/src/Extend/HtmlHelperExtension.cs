@@ -24,8 +24,7 @@ namespace Stage.Api.Extend
         {
             // The null and empty string start the menu at the top level; ulClass styles only the
             // first-level list.
-            string html1 = StageClass.GetMenuHtml(menus, null, string.Empty, ulClass);
-            return MvcHtmlString.Create(html1);
+            return MvcHtmlString.Create(StageClass.GetMenuHtml(menus, null, string.Empty, ulClass));
         }
 
         /// <summary>

@@ -28,8 +28,7 @@ namespace Stage.Api.Extend
                 return null;
             }
             // The false flag here differs from the true in BaseCheckLogin.
-            T t = CacheRepository.Current(CacheType.RedisCache).GetCache<T>(c.Value, false);
-            return t;
+            return CacheRepository.Current(CacheType.RedisCache).GetCache<T>(c.Value, false);
         }
 
         /// <summary>
@@ -104,7 +103,7 @@ namespace Stage.Api.Extend
                 c.Expires = DateTime.Now.AddDays(-1);
                 context.Response.SetCookie(c);
                 //删除缓存
-                bool v = CacheRepository.Current(CacheType.RedisCache).Remove(sessionId);
+                CacheRepository.Current(CacheType.RedisCache).Remove(sessionId);
             }
             catch (Exception ex)
             {
