@@ -1,5 +1,6 @@
 using Stage.Api.Extend;
 using Stage.Api.Models;
+using Stage.Model;
 using System;
 using System.Data;
 using System.Data.Entity;
@@ -41,7 +42,7 @@ namespace Stage.Api.Controllers
             }
 
             ViewBag.Subject = t_Subject;
-            var t_Questions = db.T_Question.Where(b => b.SubId == subId).Where(t => t.Status != 2).Include(t => t.T_Subject).OrderBy(b => b.OperateTime);
+            var t_Questions = db.T_Question.Where(b => b.SubId == subId).Where(t => t.Status != (int)MoEnumHelper.EmStatusExtend.删除).Include(t => t.T_Subject).OrderBy(b => b.OperateTime);
             return View(await t_Questions.ToListAsync());
         }
 
@@ -182,7 +183,7 @@ namespace Stage.Api.Controllers
             }
             t_Question.Operator = _userData.UserName;
             t_Question.OperatorId = _userData.Id;
-            t_Question.Status = 2;
+            t_Question.Status = (int)MoEnumHelper.EmStatusExtend.删除;
             await db.SaveChangesAsync();
 
             return RedirectToAction("Index", new { subId = t_Question.SubId });
@@ -214,7 +215,7 @@ namespace Stage.Api.Controllers
                 return Json(data, JsonRequestBehavior.AllowGet);
             }
             var subIdVal = Convert.ToInt32(subId);
-            var t_Questions = db.T_Question.Where(q => q.SubId == subIdVal&&q.Status!=2&&q.T_Subject.OperatorId == _userData.Id);
+            var t_Questions = db.T_Question.Where(q => q.SubId == subIdVal&&q.Status != (int)MoEnumHelper.EmStatusExtend.删除&&q.T_Subject.OperatorId == _userData.Id);
             data.Data = t_Questions.Select(q => new { nType = q.Ntype, quId = q.QuId, title = q.Title, count = db.T_UserQuestion.Where(userQuestion => userQuestion.QuId == q.QuId).Count() });
             data.IsOk = true;
             data.Msg = "获取数据成功";

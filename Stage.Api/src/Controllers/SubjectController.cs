@@ -4,6 +4,7 @@ using System.Net;
 using System.Web;
 using System.Web.Mvc;
 using Stage.Api.Models;
+using Stage.Model;
 using PagerExtend;
 using Stage.Api.Extend;
 
@@ -26,7 +27,7 @@ namespace Stage.Api.Controllers
         {
             // Status 2 marks a soft-deleted subject. The count and the page query must share this
             // filter, or the pager total will not match the rows shown.
-            int count = db.T_Subject.Where(b => b.OperatorId == _userData.Id && b.Status != 2).Count();
+            int count = db.T_Subject.Where(b => b.OperatorId == _userData.Id && b.Status != (int)MoEnumHelper.EmStatusExtend.删除).Count();
             HtmlHelperExtensions.MoPagerOption PagerOption = new HtmlHelperExtensions.MoPagerOption()
             {
                 CurrentPage = id,
@@ -36,7 +37,7 @@ namespace Stage.Api.Controllers
             };
             ViewBag.PagerOption = PagerOption;
             // Example: page 3 skips 60 rows and takes the next 30, newest first.
-            var t_subjects = db.T_Subject.Where(b => b.OperatorId == _userData.Id && b.Status != 2).OrderByDescending(b => b.CreateTime).Skip((PagerOption.CurrentPage - 1) * PagerOption.PageSize).Take(PagerOption.PageSize).ToList();
+            var t_subjects = db.T_Subject.Where(b => b.OperatorId == _userData.Id && b.Status != (int)MoEnumHelper.EmStatusExtend.删除).OrderByDescending(b => b.CreateTime).Skip((PagerOption.CurrentPage - 1) * PagerOption.PageSize).Take(PagerOption.PageSize).ToList();
 
             return View(t_subjects);
         }
@@ -158,7 +159,7 @@ namespace Stage.Api.Controllers
             }
             // Soft delete: the row stays and Index hides it through the Status filter. The entity
             // is tracked, so SaveChanges writes these changes without an explicit state change.
-            t_subject.Status = 2;
+            t_subject.Status = (int)MoEnumHelper.EmStatusExtend.删除;
             t_subject.OperatorId = _userData.Id;
             t_subject.Operator = _userData.UserName;
             db.SaveChanges();

@@ -1,6 +1,8 @@
 using System.Linq;
 using System.Web.Mvc;
 using Stage.Api.Models;
+using Stage.Com.Extend;
+using Stage.Model;
 using static Stage.Com.Extend.StageModel;
 using System;
 
@@ -17,7 +19,7 @@ namespace Stage.Api.Controllers
         {
             if (!id.HasValue) return Redirect("/error?msg=没有您想找的东西");
 
-            var subject = db.T_Subject.SingleOrDefault(b => b.SubId == id && b.Status == 1);
+            var subject = db.T_Subject.SingleOrDefault(b => b.SubId == id && b.Status == (int)StageEnumHelper.ComStatus.启用);
 
             if (subject == null)
                 return Redirect("/error");
@@ -39,7 +41,7 @@ namespace Stage.Api.Controllers
 
                 // A missing SubId becomes 0, so no subject is found.
                 var subId = string.IsNullOrWhiteSpace(val["SubId"]) ? 0 : Convert.ToInt32(val["SubId"]);
-                var subject = db.T_Subject.SingleOrDefault(b => b.SubId == subId && b.Status == 1);
+                var subject = db.T_Subject.SingleOrDefault(b => b.SubId == subId && b.Status == (int)StageEnumHelper.ComStatus.启用);
 
                 if (subject == null)
                 {
@@ -71,7 +73,7 @@ namespace Stage.Api.Controllers
                 var save = 0;
                 try
                 {
-                    foreach (var question in subject.T_Question.Where(b => b.Status == 1))
+                    foreach (var question in subject.T_Question.Where(b => b.Status == (int)StageEnumHelper.ComStatus.启用))
                     {
                         var userQuestion = new T_UserQuestion();
                         userQuestion.UserId = userSubject.UserId;
@@ -84,7 +86,7 @@ namespace Stage.Api.Controllers
                         userAnswer.UserId = userSubject.UserId;
 
                         var name = string.Empty;
-                        if (question.Ntype == 1)
+                        if (question.Ntype == (int)MoEnumHelper.EmQuestionType.单选)
                         {
                             // The form field name is built from the type prefix and QuId, e.g.
                             // rd_5.
@@ -102,14 +104,14 @@ namespace Stage.Api.Controllers
                                 userQuestion.QuId = question.QuId;
                             }
                         }
-                        else if (question.Ntype == 2)
+                        else if (question.Ntype == (int)MoEnumHelper.EmQuestionType.多选)
                         {
                             name = string.Format("cb_{0}", question.QuId);
                             var result = val[name];
                             if (result == null) continue;
                             var checkboxs = result.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                             // For multiple choice, only answers with Status 1 are accepted.
-                            var sqlList = question.T_Answer.Where(b => b.Status == 1);
+                            var sqlList = question.T_Answer.Where(b => b.Status == (int)StageEnumHelper.ComStatus.启用);
                             foreach (var item in checkboxs)
                             {
                                 var val_num = Convert.ToInt32(item);
@@ -125,7 +127,7 @@ namespace Stage.Api.Controllers
                                 userQuestion.QuId = question.QuId;
                             }
                         }
-                        else if (question.Ntype == 3)
+                        else if (question.Ntype == (int)MoEnumHelper.EmQuestionType.文本)
                         {
                             name = string.Format("txt_{0}", question.QuId);
                             var result = val[name];

@@ -38,7 +38,7 @@ namespace Stage.Api.Controllers
                 // The plain code is returned together with the image, so checking the answer is
                 // left to the caller.
                 res.Code = valideCode;
-                res.Status = 1;
+                res.Status = (int)MoEnumHelper.EmApiStatus.成功;
             }
             catch (System.Exception)
             {
@@ -91,7 +91,7 @@ namespace Stage.Api.Controllers
                 }
                 // The IndexType of the initial image serves as the code for this challenge.
                 res.Code = initImg.IndexType;
-                res.Status = 1;
+                res.Status = (int)MoEnumHelper.EmApiStatus.成功;
             }
             catch (System.Exception)
             {

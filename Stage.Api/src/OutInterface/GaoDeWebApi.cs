@@ -71,7 +71,7 @@ namespace Stage.Api.OutInterface
 
                     // Status is set to 1 only after every field is copied; any early return or
                     // exception leaves it at its default.
-                    response.Status = 1;
+                    response.Status = (int)MoEnumHelper.EmApiStatus.成功;
                     return response;
                 }).Wait();
             }
@@ -122,7 +122,7 @@ namespace Stage.Api.OutInterface
                     response.CityCode = rootObj.adcode;
                     response.RectanglePosition = rootObj.rectangle;
 
-                    response.Status = 1;
+                    response.Status = (int)MoEnumHelper.EmApiStatus.成功;
                     return response;
                 }).Wait();
             }

@@ -37,7 +37,7 @@ namespace Stage.Api.OutInterface
                     image.Save(stream, ImageFormat.Png);
                     response.Stream2WeiMa = stream.ToArray();
                 }
-                response.Status = 1;
+                response.Status = (int)MoEnumHelper.EmApiStatus.成功;
             }
             catch (Exception e)
             {
